@@ -1,0 +1,12 @@
+using System.Web.Mvc;
+
+namespace Agent.Controllers
+{
+    public class LoginController : Controller
+    {
+        public ActionResult Index()
+        {
+            return View();
+        }
+    }
+}

@@ -1,0 +1,83 @@
+// The app's jobs, one test each, in headless Chromium against the app served as `npm start` serves it.
+const { test, before, after } = require('node:test');
+const assert = require('node:assert');
+const { spawn } = require('node:child_process');
+const fs = require('node:fs');
+const path = require('node:path');
+const { chromium } = require('playwright-core');
+
+const app = 'http://127.0.0.1:8080';
+const src = path.join(__dirname, '..', 'src');
+const webConfig = fs.readFileSync(path.join(src, 'Web.config'), 'utf8');
+const setting = key => webConfig.match(new RegExp(`key="${key}" value="([^"]*)"`))[1];
+const sso = setting('ssourl');
+const users = require('../stubs/sso/users.json');
+const schedule = path.join(src, 'App_Data', 'schedule.json');
+let server, browser;
+
+before(async () => {
+    server = spawn('bash', [path.join(__dirname, '..', 'scripts', 'serve.sh')], { detached: true, stdio: 'ignore' });
+    for (let i = 0; i < 120; i++) { // Mono compiles the views at the first request
+        try {
+            if ((await fetch(app + '/Login')).ok && (await fetch(app + '/Home')).ok) break;
+        } catch { }
+        await new Promise(resolve => setTimeout(resolve, 1000));
+    }
+    browser = await chromium.launch({
+        executablePath: '/usr/bin/chromium',
+        args: ['--no-sandbox', '--disable-gpu', '--disable-background-networking', '--disable-component-update', '--disable-sync', '--no-first-run']
+    });
+});
+
+after(async () => {
+    await browser.close();
+    process.kill(-server.pid);
+});
+
+// A new browser (and so a new session) on `pathname`; page.failed collects failed requests and script errors.
+async function open(pathname) {
+    const page = await (await browser.newContext()).newPage();
+    page.failed = [];
+    const fail = url => /amcharts4/.test(url) || page.failed.push(url); // amCharts 4 has no script build to serve
+    page.on('requestfailed', request => fail(request.url()));
+    page.on('response', response => response.status() >= 400 && fail(response.url()));
+    page.on('pageerror', error => page.failed.push(error.message));
+    await page.goto(app + pathname);
+    return page;
+}
+
+async function login(username, page) {
+    page = page || await open('/Login');
+    if (!page.url().endsWith('/Login')) await page.goto(app + '/Login');
+    await page.fill('[name=username]', username);
+    await page.fill('[name=password]', users[username].password);
+    await page.click('button[type=submit]');
+    await page.waitForURL(app + '/Home');
+    return page;
+}
+
+test('job 1: the head gives the page its title, description, styles and scripts', async () => {
+    const page = await login('operator');
+    assert.strictEqual(await page.title(), setting('AppName'));
+    assert.strictEqual(await page.getAttribute('meta[name=description]', 'content'), setting('AppDesc'));
+    assert.deepStrictEqual(await page.evaluate(() => [$.fn.jquery, typeof $.cookie, typeof $.connection.hub.stop]), ['2.2.4', 'function', 'function']);
+    assert.deepStrictEqual(page.failed, []);
+});
+
+test('job 2: a theme saved in localStorage replaces the #theme stylesheet', async () => {
+    const page = await login('operator');
+    await page.evaluate(() => localStorage.theme = 'default');
+    const [stylesheet] = await Promise.all([page.waitForResponse(/colors\/default\.css$/), page.reload()]);
+    assert.strictEqual(stylesheet.status(), 200);
+    assert.strictEqual(await page.getAttribute('#theme', 'href'), '../Content/css/colors/default.css');
+});
+
+test('job 8: the full-screen button hides the footer, and shows it again', async () => {
+    const page = await login('operator');
+    await page.click('.btn_fullscreen');
+    await page.waitForFunction(() => document.fullscreenElement);
+    assert.strictEqual(await page.isHidden('footer'), true);
+    await page.click('.btn_fullscreen');
+    await page.waitForFunction(() => !document.fullscreenElement);
+    assert.strictEqual(await page.isVisible('footer'), true);
+});
