@@ -81,3 +81,47 @@ test('job 8: the full-screen button hides the footer, and shows it again', async
     await page.waitForFunction(() => !document.fullscreenElement);
     assert.strictEqual(await page.isVisible('footer'), true);
 });
+
+test('job 3: the signed-in header, footer, photo and watermark are the user\'s', async () => {
+    for (const [username, user] of Object.entries(users)) {
+        const page = await login(username);
+        assert.strictEqual(await page.textContent('.sesnama'), user.NAMA);
+        assert.strictEqual(await page.textContent('.sesnamadpn'), user.NAMADPN);
+        assert.strictEqual(await page.textContent('.nmapp'), user.APPNAME);
+        assert.strictEqual(await page.getAttribute('.sesfoto', 'src'), `${sso}/UserContent/FotoUser/${user.FOTO || 'default_male.png'}`);
+        assert.strictEqual(await page.getAttribute('#headlogo', 'src'), `${sso}/UserContent/LogoApp/IntegraAgent.png`);
+        assert.strictEqual(await page.textContent('footer'), `${user.APPNAME}V.1.0_build_2020.03.04 \u00a9 ${user.NMINST} ${user.APPYEAR}  developed by ${user.DEVBY}`);
+        assert.deepStrictEqual(await page.$$eval('.watermark', images => images.map(image => image.getAttribute('src'))), user.WATERMARK ? [`${sso}/${user.WATERMARK}`] : []);
+        assert.deepStrictEqual(page.failed, []);
+    }
+    const page = await login('operator');
+    await page.evaluate(() => localStorage.judulmenu = 'Tarik Data');
+    await page.reload();
+    assert.strictEqual(await page.title(), 'Tarik Data');
+});
+
+test('job 4: logout keeps the *_colvis keys, clears the rest and the token, and lands on Login', async () => {
+    const page = await login('operator');
+    await page.evaluate(() => localStorage.tabel_colvis = '[1,2]');
+    await page.click('.btn_logout');
+    await page.waitForURL(app + '/Login');
+    assert.deepStrictEqual(await page.evaluate(() => Object.assign({}, localStorage)), { tabel_colvis: '[1,2]' });
+    assert.deepStrictEqual((await page.context().cookies()).filter(cookie => cookie.name == 't'), []);
+});
+
+test('job 5: with no token the session-expired prompt sends the user to Login', async () => {
+    const page = await open('/Home');
+    assert.strictEqual(await page.textContent('.swal2-title'), 'Sesi Telah Habis!');
+    await page.click('.swal2-confirm');
+    await page.waitForURL(app + '/Login');
+});
+
+test('login: a wrong password shows the refusal and stays on Login', async () => {
+    const page = await open('/Login');
+    await page.fill('[name=username]', 'operator');
+    await page.fill('[name=password]', 'salah');
+    await page.click('button[type=submit]');
+    await page.waitForSelector('#pesanlogin:not(.hidden)');
+    assert.strictEqual(await page.textContent('#pesanlogin'), 'Username atau password salah');
+    assert.strictEqual(page.url(), app + '/Login');
+});
