@@ -125,3 +125,91 @@ test('login: a wrong password shows the refusal and stays on Login', async () =>
     assert.strictEqual(await page.textContent('#pesanlogin'), 'Username atau password salah');
     assert.strictEqual(page.url(), app + '/Login');
 });
+
+test('job 6: the one-click update installs the newer build\'s package, or tells why it failed', async () => {
+    const installed = path.join(src, 'App_Data', 'build-2020.05.01.txt');
+    try {
+        const page = await login('admin');
+        await page.click('.btn-auto-update', { timeout: 10000 });
+        await page.click('.swal2-confirm');
+        await page.waitForSelector('.swal2-success');
+        assert.match(await page.textContent('.swal2-content'), /2020\.05\.01/);
+        assert.ok(fs.existsSync(installed));
+        await page.click('.swal2-confirm');
+        await page.waitForURL(app + '/Login');
+
+        await login('admin', page);
+        await page.evaluate(() => localStorage.APPVER = 'Agent_2030.01.01');
+        await page.reload();
+        await page.click('.btn-auto-update', { timeout: 10000 });
+        await page.click('.swal2-confirm');
+        await page.waitForSelector('.swal2-error');
+        assert.strictEqual(await page.textContent('.swal2-title'), 'Update Gagal');
+        assert.match(await page.textContent('.swal2-content'), /404/);
+    } finally {
+        fs.rmSync(installed, { force: true });
+    }
+});
+
+test('job 7: a page listed in schedule.json shows its schedule in a popover, others none', async () => {
+    try {
+        fs.writeFileSync(schedule, '[{"URL":"Home","time":"08:00","interval":"60"}]');
+        let page = await login('operator');
+        assert.match(await page.textContent('.popover-content', { timeout: 5000 }), /jam 08:00 diulang setiap 60 menit/);
+        fs.writeFileSync(schedule, '[{"URL":"Login","time":"08:00","interval":"60"}]');
+        page = await login('operator');
+        await page.waitForTimeout(1500);
+        assert.strictEqual(await page.isHidden('#schedulerinfo'), true);
+        assert.strictEqual(await page.$('.popover'), null);
+    } finally {
+        fs.writeFileSync(schedule, '[]\n');
+    }
+});
+
+test('job 9: the page helpers keep their rules', async () => {
+    const page = await login('operator');
+    const results = await page.evaluate(async () => {
+        $('body').append('<div id="drag" style="width:50px;height:50px;overflow:scroll"><div style="width:500px;height:500px"></div></div><table id="tabel"></table>');
+        $('#drag').attachDragger();
+        $('#drag').trigger($.Event('mousedown', { clientX: 100, clientY: 100 })).trigger($.Event('mousemove', { clientX: 90, clientY: 95 }));
+        $('#tabel').DataTable({ data: [[1]], columns: [{ title: 'A' }] });
+        DT_destroy('#tabel');
+        const order = [];
+        await new Promise(done => {
+            $.ajax({ url: '../Home?satu', queue: true, success: () => order.push('satu') });
+            $.ajax({ url: '../Home?dua', queue: true, success: () => { order.push('dua'); done(); } });
+            order.push($.ajaxQueue.length);
+        });
+        const calls = [];
+        const delayed = delay(value => calls.push(value), 50);
+        delayed(1);
+        delayed(2);
+        await new Promise(done => setTimeout(done, 150));
+        return {
+            getParByName: [getParByName('a', 'http://x/?a=1+%262&b'), getParByName('b', 'http://x/?a=1&b'), getParByName('c', 'http://x/?a=1')],
+            isJson: [isJson('{"a":1}'), isJson('{a:1}')],
+            is2dArray: [is2dArray([[1]]), is2dArray([1]), is2dArray([])],
+            check_if_nested: [check_if_nested([{ a: 1, b: { c: 2 } }]), check_if_nested([{ a: '[]' }]), check_if_nested([{ a: 1 }])],
+            find_in_object: find_in_object([{ a: 1, b: 2 }, { a: 1, b: 3 }, { a: 2, b: 3 }], { a: 1, b: 3 }),
+            unique: unique([1, 2, 1, 3, 2]),
+            attachDragger: [$('#drag').scrollLeft(), $('#drag').scrollTop()],
+            DT_destroy: [$.fn.dataTable.isDataTable('#tabel'), $('#tabel').html()],
+            queue: order,
+            delay: calls,
+            formatRp: [formatRp(1234567.5), formatRp('1234567.89')]
+        };
+    });
+    assert.deepStrictEqual(results, {
+        getParByName: ['1 &2', '', null],
+        isJson: [true, false],
+        is2dArray: [true, false, false],
+        check_if_nested: [true, true, false],
+        find_in_object: [{ a: 1, b: 3 }],
+        unique: [1, 2, 3],
+        attachDragger: [10, 5],
+        DT_destroy: [false, ''],
+        queue: [2, 'satu', 'dua'],
+        delay: [2],
+        formatRp: ['1,234,567.50', '1,234,567.00']
+    });
+});
