@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -13,13 +14,18 @@ namespace Agent.Controllers
         {
             try
             {
-                var root = Server.MapPath("~/");
+                var root = Path.GetFullPath(Server.MapPath("~/"));
+                DateTime.ParseExact(builddate, "yyyy.M.d", CultureInfo.InvariantCulture); // a package is named by its build date alone
                 using (var web = new WebClient())
                 using (var zip = new ZipArchive(new MemoryStream(web.DownloadData(Session["ssourl"] + "/Update/" + builddate + ".zip"))))
                 {
                     foreach (var entry in zip.Entries)
                     {
-                        var path = Path.Combine(root, entry.FullName);
+                        var path = Path.GetFullPath(Path.Combine(root, entry.FullName));
+                        if (!path.StartsWith(root))
+                        {
+                            throw new InvalidDataException("Berkas paket di luar folder aplikasi: " + entry.FullName);
+                        }
                         Directory.CreateDirectory(Path.GetDirectoryName(path));
                         if (entry.Name != "")
                         {
