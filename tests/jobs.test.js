@@ -34,12 +34,13 @@ after(async () => {
     process.kill(-server.pid);
 });
 
-// A new browser (and so a new session) on `pathname`; page.failed collects failed requests and script errors.
+// A new browser (and so a new session) on `pathname`; page.failed collects failed requests and script errors
+// (not a request that a navigation cuts off: the login's, now and then, once it has answered and sent the page on).
 async function open(pathname) {
     const page = await (await browser.newContext()).newPage();
     page.failed = [];
     const fail = url => /amcharts4/.test(url) || page.failed.push(url); // amCharts 4 has no script build to serve
-    page.on('requestfailed', request => fail(request.url()));
+    page.on('requestfailed', request => request.failure().errorText === 'net::ERR_ABORTED' || fail(request.url()));
     page.on('response', response => response.status() >= 400 && fail(response.url()));
     page.on('pageerror', error => page.failed.push(error.message));
     await page.goto(app + pathname);
