@@ -57,7 +57,7 @@ async function login(username, page) {
     return page;
 }
 
-test('job 1: the head gives the page its title, description, styles and scripts', async () => {
+test('the head gives the page its title, description, styles and scripts', async () => {
     const page = await login('operator');
     assert.strictEqual(await page.title(), setting('AppName'));
     assert.strictEqual(await page.getAttribute('meta[name=description]', 'content'), setting('AppDesc'));
@@ -65,7 +65,7 @@ test('job 1: the head gives the page its title, description, styles and scripts'
     assert.deepStrictEqual(page.failed, []);
 });
 
-test('job 2: a theme saved in localStorage replaces the #theme stylesheet', async () => {
+test('a theme saved in localStorage replaces the #theme stylesheet', async () => {
     const page = await login('operator');
     await page.evaluate(() => localStorage.theme = 'default');
     const [stylesheet] = await Promise.all([page.waitForResponse(/colors\/default\.css$/), page.reload()]);
@@ -73,7 +73,7 @@ test('job 2: a theme saved in localStorage replaces the #theme stylesheet', asyn
     assert.strictEqual(await page.getAttribute('#theme', 'href'), '../Content/css/colors/default.css');
 });
 
-test('job 8: the full-screen button hides the footer, and shows it again', async () => {
+test('the full-screen button hides the footer, and shows it again', async () => {
     const page = await login('operator');
     await page.click('.btn_fullscreen');
     await page.waitForFunction(() => document.fullscreenElement);
@@ -83,7 +83,7 @@ test('job 8: the full-screen button hides the footer, and shows it again', async
     assert.strictEqual(await page.isVisible('footer'), true);
 });
 
-test('job 3: the signed-in header, footer, photo and watermark are the user\'s', async () => {
+test('the signed-in header, footer, photo and watermark are the user\'s', async () => {
     for (const [username, user] of Object.entries(users)) {
         const page = await login(username);
         assert.strictEqual(await page.textContent('.sesnama'), user.NAMA);
@@ -101,7 +101,7 @@ test('job 3: the signed-in header, footer, photo and watermark are the user\'s',
     assert.strictEqual(await page.title(), 'Tarik Data');
 });
 
-test('job 4: logout keeps the *_colvis keys, clears the rest and the token, and lands on Login', async () => {
+test('logout keeps the *_colvis keys, clears the rest and the token, and lands on Login', async () => {
     const page = await login('operator');
     await page.evaluate(() => localStorage.tabel_colvis = '[1,2]');
     await page.click('.btn_logout');
@@ -110,7 +110,7 @@ test('job 4: logout keeps the *_colvis keys, clears the rest and the token, and 
     assert.deepStrictEqual((await page.context().cookies()).filter(cookie => cookie.name == 't'), []);
 });
 
-test('job 5: with no token the session-expired prompt sends the user to Login', async () => {
+test('with no token the session-expired prompt sends the user to Login', async () => {
     const page = await open('/Home');
     assert.strictEqual(await page.textContent('.swal2-title'), 'Sesi Telah Habis!');
     await page.click('.swal2-confirm');
@@ -127,7 +127,7 @@ test('login: a wrong password shows the refusal and stays on Login', async () =>
     assert.strictEqual(page.url(), app + '/Login');
 });
 
-test('job 6: the one-click update installs the newer build\'s package, or tells why it failed', async () => {
+test('the one-click update installs the newer build\'s package, or tells why it failed', async () => {
     const installed = path.join(src, 'App_Data', 'build-2020.05.01.txt');
     try {
         const page = await login('admin');
@@ -152,7 +152,7 @@ test('job 6: the one-click update installs the newer build\'s package, or tells 
     }
 });
 
-test('job 7: a page listed in schedule.json shows its schedule in a popover, others none', async () => {
+test('a page listed in schedule.json shows its schedule in a popover, others none', async () => {
     try {
         fs.writeFileSync(schedule, '[{"URL":"Home","time":"08:00","interval":"60"}]');
         let page = await login('operator');
@@ -167,7 +167,7 @@ test('job 7: a page listed in schedule.json shows its schedule in a popover, oth
     }
 });
 
-test('job 9: the page helpers keep their rules', async () => {
+test('the page helpers keep their rules', async () => {
     const page = await login('operator');
     const results = await page.evaluate(async () => {
         $('body').append('<div id="drag" style="width:50px;height:50px;overflow:scroll"><div style="width:500px;height:500px"></div></div><table id="tabel"></table>');
